@@ -5,8 +5,8 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
-using eG.Common.Config;
-using eG.Common.Utilities;
+using zenroTia.Common.Config;
+using zenroTia.Common.Utilities;
 
 namespace zenroTia.Manager.Data
 {

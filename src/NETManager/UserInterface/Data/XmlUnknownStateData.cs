@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using eGInterfaces;
+using eGInterfaces = zenroTia.Manager.Data;
 using System.Xml;
 
 namespace zenroTia.Manager.Data
