@@ -63,10 +63,10 @@ namespace zenroTia.Manager.Data
                             {
                                 measure.ServiceName = element.InnerText;
                             }
-                            if (measure.ComponentName.EndsWith(":NULL"))
-                            {
-                                measure.ComponentName = measure.ComponentName.Split(new char[] { ':' })[0];
-                            }
+                        }
+                        if (measure.ComponentName.EndsWith(":NULL"))
+                        {
+                            measure.ComponentName = measure.ComponentName.Split(new char[] { ':' })[0];
                         }
 
                         unknownMeasures.Add(measure);
