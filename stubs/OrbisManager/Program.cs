@@ -27,7 +27,7 @@ namespace OrbisManager
                 else if (args[i] == "--password") password = args[i + 1];
                 else throw new ArgumentException("unknown option " + args[i] + "; use --port, --data, --user, --password");
             }
-            Manager manager = new Manager(port, dataFolder, user, password);
+            Server manager = new Server(port, dataFolder, user, password);
             manager.Start();
             Console.WriteLine("Orbis manager stand-in listening on http://127.0.0.1:" + port + " with data from " + Path.GetFullPath(dataFolder));
             Thread.Sleep(Timeout.Infinite);
@@ -35,7 +35,7 @@ namespace OrbisManager
     }
 
     /// <summary>The stand-in's HTTP server: the XMLConverter and CloseAlarm servlets.</summary>
-    public class Manager
+    public class Server
     {
         private const string XmlConverter = "/final/servlet/com.eg.XMLConverter";
         private const string CloseAlarm = "/final/servlet/com.obberex.CloseAlarmServlet";
@@ -45,7 +45,7 @@ namespace OrbisManager
         private readonly XmlDocument state = new XmlDocument();
         private HttpListener listener;
 
-        public Manager(int port, string dataFolder, string user, string password)
+        public Server(int port, string dataFolder, string user, string password)
         {
             this.port = port;
             this.dataFolder = dataFolder;
