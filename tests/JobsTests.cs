@@ -97,7 +97,7 @@ namespace zenroTia.Manager.Data.Tests
         public void RefusesAWrongPasswordAndAnUnreachableManager()
         {
             Assert.Equal("Invalid user name or password", orbis.Source("guess").AuthenticateUserLogin());
-            Assert.Equal("Orbis Manager could not be reached", new XmlDataSource("http://127.0.0.1:7179", "connector", "secret").AuthenticateUserLogin());
+            Assert.Equal("Orbis Manager could not be reached", new XmlDataSource("http://127.0.0.1:7179", orbis.Settings.eGUser, orbis.Settings.eGPassword).AuthenticateUserLogin());
 
             orbis.Primary.Stop();
             Server other = new Server(OrbisFixture.Port(orbis.Settings.eGManagerURL), orbis.DataFolder, orbis.Settings.eGUser, "another");
