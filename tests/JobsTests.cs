@@ -56,6 +56,19 @@ namespace zenroTia.Manager.Data.Tests
         }
     }
 
+    /// <summary>Runs one pass of the collector thread on demand.</summary>
+    public class PolledConfigDataProvider : ConfigDataProvider
+    {
+        public PolledConfigDataProvider(XmlDataSource manager) : base(manager)
+        {
+        }
+
+        public void Poll()
+        {
+            CollectAction();
+        }
+    }
+
     [CollectionDefinition("Orbis manager")]
     public class OrbisCollection : ICollectionFixture<OrbisFixture>
     {
@@ -79,6 +92,14 @@ namespace zenroTia.Manager.Data.Tests
             ConfigDataProvider provider = DataProviderManager.GetConfigDataProvider(id);
             Assert.True(provider.Referesh());
             return provider.GetData();
+        }
+
+        /// <summary>A provider that has no data yet must not overwrite the copy saved last time.</summary>
+        private void AssertSaveWithoutDataKeeps(string file, Func<bool> save)
+        {
+            string before = File.ReadAllText(Path.Combine(orbis.WorkFolder, file));
+            Assert.False(save());
+            Assert.Equal(before, File.ReadAllText(Path.Combine(orbis.WorkFolder, file)));
         }
 
         [Fact]
@@ -124,6 +145,11 @@ namespace zenroTia.Manager.Data.Tests
 
             orbis.Edit("eg_tables.ini", "HttpTest:Response_time=WEB_SERVER", "HttpTest:Response_time=WEB_SERVER\nHttpTest:Dns_time=WEB_SERVER");
             Assert.Equal(new[] { "Dns_time" }, Config().GetAddedMeasures("HttpTest"));
+
+            // the collector's pass, with the saved copies in place, fetches the configuration too
+            PolledConfigDataProvider polled = new PolledConfigDataProvider(orbis.Source());
+            polled.Poll();
+            Assert.Equal("Oracle Database", polled.GetData().GetComponentDisplayName("Oracle_server"));
         }
 
         [Fact]
@@ -146,6 +172,10 @@ namespace zenroTia.Manager.Data.Tests
             XmlDocument saved = new XmlDocument();
             saved.Load(Path.Combine(orbis.WorkFolder, "DiscoveryData.xml"));
             Assert.Equal(new[] { "web01:80", "db01:1521", "app01" }, saved.SelectNodes("//Component").Cast<XmlElement>().Select(c => c.GetAttribute("Name")));
+
+            DiscoveryDataProvider fresh = new DiscoveryDataProvider(orbis.Source());
+            fresh.Start();
+            AssertSaveWithoutDataKeeps("DiscoveryData.xml", fresh.saveCurrentData);
         }
 
         [Fact]
@@ -165,23 +195,25 @@ namespace zenroTia.Manager.Data.Tests
             state = provider.GetData();
             Assert.Equal(new[] { closed }, state.GetMeasuresBecameHealthy(config));
             Assert.Empty(state.GetNewUnhealthyMeasures(config));
+
+            StateDataProvider fresh = new StateDataProvider(orbis.Source());
+            fresh.Start();
+            AssertSaveWithoutDataKeeps("StateData.xml", fresh.saveCurrentData);
         }
 
         [Fact]
         public void UnknownStateIsComparedWithTheSavedCopy()
         {
             XmlDocument saved = orbis.Source().GetUnknownStateData();
-            XmlElement extra = (XmlElement)saved.SelectSingleNode("//UnknownMeasures/Measure").CloneNode(true);
-            extra.SelectSingleNode("Name").InnerText = "Inodes_usage";
-            saved.SelectSingleNode("//UnknownMeasures").AppendChild(extra);
+            saved.SelectSingleNode("//UnknownMeasures/Measure/Name").InnerText = "Inodes_usage";
             saved.Save(Path.Combine(orbis.WorkFolder, "UnknownState.xml"));
             UnknownStateDataProvider provider = new UnknownStateDataProvider(orbis.Source());
             provider.Start();
 
             IUnknownStateDataAccess unknown = provider.GetData();
             Assert.Equal(new[] { "app01", "db01:1521" }, unknown.GetUnknownMeasures().Select(m => m.ComponentName));
-            Assert.Equal(new[] { "Inodes_usage" }, unknown.GetOldUnknownMeasures().Select(m => m.Name));
-            Assert.Empty(unknown.GetNewUnknownMeasures());
+            Assert.Equal(new[] { "Inodes_usage /data app01" }, unknown.GetOldUnknownMeasures().Select(m => m.Name + " " + m.DescriptorName + " " + m.ComponentName));
+            Assert.Equal(new[] { "Percent_usage /data app01" }, unknown.GetNewUnknownMeasures().Select(m => m.Name + " " + m.DescriptorName + " " + m.ComponentName));
         }
 
         [Fact]
@@ -194,6 +226,10 @@ namespace zenroTia.Manager.Data.Tests
             XmlDocument saved = new XmlDocument();
             saved.Load(Path.Combine(orbis.WorkFolder, "CustomDashBoard.xml"));
             Assert.Equal(new[] { "DASHBOARDS", "Operations" }, saved.SelectNodes("/Sections/Section").Cast<XmlElement>().Select(s => s.GetAttribute("name")));
+
+            UIPublishDataProvider fresh = new UIPublishDataProvider(orbis.Source());
+            fresh.Start();
+            AssertSaveWithoutDataKeeps("CustomDashBoard.xml", fresh.saveCurrentData);
         }
 
         [Fact]

@@ -87,7 +87,6 @@ namespace zenroTia.Manager.Data
                         previousaggregateDoc.Load(Path.Combine(Environment.CurrentDirectory, "Aggregate.xml"));
                         previousaggregateLanguageDoc.Load(Path.Combine(Environment.CurrentDirectory, "AggregateLanguage.xml"));
                         previousCompositeLanguageDoc.Load(Path.Combine(Environment.CurrentDirectory, "CompositeLanguage.xml"));
-                        return;
                     }
                     catch (Exception)
                     {
@@ -139,12 +138,12 @@ namespace zenroTia.Manager.Data
         {
             try
             {
-                StreamWriter configTablesData = new StreamWriter(Path.Combine(Environment.CurrentDirectory, FileName));
-                if (!Convert.ToString(configFile).Equals(String.Empty))
+                using (StreamWriter configTablesData = new StreamWriter(Path.Combine(Environment.CurrentDirectory, FileName)))
                 {
-                    configFile.Save(configTablesData);
-                    configTablesData.Close();
-                    configTablesData.Dispose();
+                    if (!Convert.ToString(configFile).Equals(String.Empty))
+                    {
+                        configFile.Save(configTablesData);
+                    }
                 }
             }
             catch (Exception ex)

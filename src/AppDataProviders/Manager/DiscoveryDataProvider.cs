@@ -15,7 +15,7 @@ namespace zenroTia.Manager.Data
         protected readonly object _locker = new object();
         XmlDocument previousXmlDoc = new XmlDocument();
 
-        XmlDocument currentXmlDocCopy = new XmlDocument();
+        XmlDocument currentXmlDocCopy;
         private XmlDiscoveryDataAccess discoveryData;
         private string discoveryFilePath = String.Empty;
          
@@ -81,10 +81,10 @@ namespace zenroTia.Manager.Data
 
                     previousXmlDoc = (XmlDocument)currentXmlDocCopy.CloneNode(true);
 
-                    StreamWriter stateStreamWriter = new StreamWriter(discoveryFilePath);
-                    previousXmlDoc.Save(stateStreamWriter);
-                    stateStreamWriter.Close();
-                    stateStreamWriter.Dispose();
+                    using (StreamWriter stateStreamWriter = new StreamWriter(discoveryFilePath))
+                    {
+                        previousXmlDoc.Save(stateStreamWriter);
+                    }
 
                     saved = true;
                 }

@@ -17,7 +17,7 @@ namespace zenroTia.Manager.Data
 
         private IStateDataAccess stateData;
         private XmlDataSource manager;
-        private XmlDocument xmlDoc = new XmlDocument();
+        private XmlDocument xmlDoc;
         protected readonly object _locker = new object();
         XmlDocument previousXmlDoc = new XmlDocument();
         private string stateFilePath = String.Empty;
@@ -82,12 +82,17 @@ namespace zenroTia.Manager.Data
 
                 try
                 {
+                    if (xmlDoc == null)
+                    {
+                        return false;
+                    }
+
                     previousXmlDoc = (XmlDocument)xmlDoc.CloneNode(true);
 
-                    StreamWriter stateStreamWriter = new StreamWriter(stateFilePath);
-                    previousXmlDoc.Save(stateStreamWriter);
-                    stateStreamWriter.Close();
-                    stateStreamWriter.Dispose();
+                    using (StreamWriter stateStreamWriter = new StreamWriter(stateFilePath))
+                    {
+                        previousXmlDoc.Save(stateStreamWriter);
+                    }
 
                     saved = true;
                 }

@@ -14,7 +14,7 @@ namespace zenroTia.Manager.Data
         private XmlDocument customDashBoardXmlDoc;
         protected readonly object _locker = new object();
         XmlDocument previousCustomDashBoardXmlDoc = new XmlDocument();
-        XmlDocument customDashBoardXmlDocCopy = new XmlDocument();
+        XmlDocument customDashBoardXmlDocCopy;
         private xmlUIPublishData uiPublishedData;
         private string customDashBoardFilePath = String.Empty;
 
@@ -76,10 +76,10 @@ namespace zenroTia.Manager.Data
 
                     previousCustomDashBoardXmlDoc = (XmlDocument)customDashBoardXmlDocCopy.CloneNode(true);
 
-                    StreamWriter stateStreamWriter = new StreamWriter(customDashBoardFilePath);
-                    previousCustomDashBoardXmlDoc.Save(stateStreamWriter);
-                    stateStreamWriter.Close();
-                    stateStreamWriter.Dispose();
+                    using (StreamWriter stateStreamWriter = new StreamWriter(customDashBoardFilePath))
+                    {
+                        previousCustomDashBoardXmlDoc.Save(stateStreamWriter);
+                    }
                     saved = true;
                 }
                 catch (Exception ex)

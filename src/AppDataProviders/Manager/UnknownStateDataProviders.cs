@@ -66,10 +66,10 @@ namespace zenroTia.Manager.Data
 
                     previousXmlDoc = (XmlDocument)currentXmlDoc.CloneNode(true);
 
-                    StreamWriter stateStreamWriter = new StreamWriter(UnknownStateFilePath);
-                    previousXmlDoc.Save(stateStreamWriter);
-                    stateStreamWriter.Close();
-                    stateStreamWriter.Dispose();
+                    using (StreamWriter stateStreamWriter = new StreamWriter(UnknownStateFilePath))
+                    {
+                        previousXmlDoc.Save(stateStreamWriter);
+                    }
 
                     saved = true;
                 }

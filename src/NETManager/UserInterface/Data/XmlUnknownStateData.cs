@@ -83,7 +83,7 @@ namespace zenroTia.Manager.Data
             XmlNodeList measureNodes = stateXMLDoc.SelectNodes("//StateData/UnknownMeasures/Measure");
             XmlNodeList prevmeasureNodes = previousstateXMLDoc.SelectNodes("//StateData/UnknownMeasures/Measure");
             string oldmeasures = string.Empty;
-            string currentmeasures = string.Empty;
+            string currentmeasures = "#";
             foreach (XmlElement node in measureNodes)
             {
                 foreach (XmlElement element in node.ChildNodes)
@@ -102,16 +102,15 @@ namespace zenroTia.Manager.Data
                 {
                     oldmeasures = oldmeasures + element.InnerText + "/";
                 }
-                if (!currentmeasures.Contains(oldmeasures))
+                if (!currentmeasures.Contains("#" + oldmeasures + "#"))
                 {
-                    String[] splitvalues = oldmeasures.Split(new char[] { '/' });
-                    measure.Name = splitvalues[0];
-                    measure.TestName = splitvalues[1];
-                    measure.ComponentName = splitvalues[2];
-                    measure.DescriptorName = splitvalues[3];
-                    measure.State = splitvalues[4];
-                    measure.ServiceName = splitvalues[5];
-                    measure.ComponentType = splitvalues[6];
+                    measure.Name = measureDetails[0].InnerText;
+                    measure.TestName = measureDetails[1].InnerText;
+                    measure.ComponentName = measureDetails[2].InnerText;
+                    measure.DescriptorName = measureDetails[3].InnerText;
+                    measure.State = measureDetails[4].InnerText;
+                    measure.ServiceName = measureDetails[5].InnerText;
+                    measure.ComponentType = measureDetails[6].InnerText;
 
                     if (measure.ComponentName.EndsWith(":NULL"))
                     {
@@ -133,7 +132,7 @@ namespace zenroTia.Manager.Data
 
             XmlNodeList measureNodes = stateXMLDoc.SelectNodes("//StateData/UnknownMeasures/Measure");
             XmlNodeList prevmeasureNodes = previousstateXMLDoc.SelectNodes("//StateData/UnknownMeasures/Measure");
-            string oldmeasures = string.Empty;
+            string oldmeasures = "#";
             string currentmeasures = string.Empty;
             
             foreach (XmlElement node in prevmeasureNodes)
@@ -153,16 +152,15 @@ namespace zenroTia.Manager.Data
                 {
                     currentmeasures = currentmeasures + element.InnerText + "/";
                 }
-                if (!oldmeasures.Contains(currentmeasures))
+                if (!oldmeasures.Contains("#" + currentmeasures + "#"))
                 {
-                    String[] splitvalues = currentmeasures.Split(new char[] { '/' });
-                    measure.Name = splitvalues[0];
-                    measure.TestName = splitvalues[1];
-                    measure.ComponentName = splitvalues[2];
-                    measure.DescriptorName = splitvalues[3];
-                    measure.State = splitvalues[4];
-                    measure.ServiceName = splitvalues[5];
-                    measure.ComponentType = splitvalues[6];
+                    measure.Name = measureDetails[0].InnerText;
+                    measure.TestName = measureDetails[1].InnerText;
+                    measure.ComponentName = measureDetails[2].InnerText;
+                    measure.DescriptorName = measureDetails[3].InnerText;
+                    measure.State = measureDetails[4].InnerText;
+                    measure.ServiceName = measureDetails[5].InnerText;
+                    measure.ComponentType = measureDetails[6].InnerText;
 
                     if (measure.ComponentName.EndsWith(":NULL"))
                     {
