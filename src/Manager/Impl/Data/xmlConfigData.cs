@@ -58,7 +58,7 @@ namespace zenroTia.Manager.Data
             List<string> tests = new List<string>();
             foreach (string test in specsData.SelectSingleNode("//Sections/Section[@name='" + section + "']/item[@key='" + componentType + "']").InnerText.Split(','))
             {
-                if (!test.EndsWith("_cf"))
+                if (!test.Trim().EndsWith("_cf"))
                 {
                     tests.Add(test.Trim());
                 }
@@ -96,7 +96,7 @@ namespace zenroTia.Manager.Data
             XmlElement element = (XmlElement)specsData.SelectSingleNode("//Sections/Section[@name='DEFAULT_TEST_MAPPING']/item[@key='Host_system']");
             foreach (string test in element.InnerText.Split(','))
             {
-                if (test.Equals(testName))
+                if (test.Trim().Equals(testName))
                 {
                     flag = true;
                     break;
@@ -712,7 +712,7 @@ namespace zenroTia.Manager.Data
                     if (name.Equals(layerName))
                     {
                         tokens = item.GetAttribute("key").Split(':');
-                        if (!testNames.Contains(tokens[0]))
+                        if (!testNames.Contains(tokens[0].Trim()))
                         {
                             testNames.Add(tokens[0].Trim());
                         }

@@ -926,7 +926,7 @@ namespace zenroTia.Manager.Data
                         tempName = measure.Name + measure.ComponentName + measure.TestName + measure.DescriptorName;
                     }
 
-                    if (tempName.Contains(concatedName))
+                    if (tempName.Equals(concatedName))
                     {
                         break;
                     }
