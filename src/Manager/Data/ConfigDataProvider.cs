@@ -138,11 +138,11 @@ namespace zenroTia.Manager.Data
         {
             try
             {
-                using (StreamWriter configTablesData = new StreamWriter(Path.Combine(Environment.CurrentDirectory, FileName)))
+                using (StreamWriter configFileWriter = new StreamWriter(Path.Combine(Environment.CurrentDirectory, FileName)))
                 {
                     if (!Convert.ToString(configFile).Equals(String.Empty))
                     {
-                        configFile.Save(configTablesData);
+                        configFile.Save(configFileWriter);
                     }
                 }
             }

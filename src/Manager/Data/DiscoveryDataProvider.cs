@@ -81,9 +81,9 @@ namespace zenroTia.Manager.Data
 
                     previousXmlDoc = (XmlDocument)currentXmlDocCopy.CloneNode(true);
 
-                    using (StreamWriter stateStreamWriter = new StreamWriter(discoveryFilePath))
+                    using (StreamWriter discoveryStreamWriter = new StreamWriter(discoveryFilePath))
                     {
-                        previousXmlDoc.Save(stateStreamWriter);
+                        previousXmlDoc.Save(discoveryStreamWriter);
                     }
 
                     saved = true;

@@ -76,9 +76,9 @@ namespace zenroTia.Manager.Data
 
                     previousCustomDashBoardXmlDoc = (XmlDocument)customDashBoardXmlDocCopy.CloneNode(true);
 
-                    using (StreamWriter stateStreamWriter = new StreamWriter(customDashBoardFilePath))
+                    using (StreamWriter customDashBoardStreamWriter = new StreamWriter(customDashBoardFilePath))
                     {
-                        previousCustomDashBoardXmlDoc.Save(stateStreamWriter);
+                        previousCustomDashBoardXmlDoc.Save(customDashBoardStreamWriter);
                     }
                     saved = true;
                 }

@@ -8,7 +8,7 @@ namespace zenroTia.Manager.Data
 {
     public class UnknownStateDataProvider : DataCollectorThread
     {
-        private static readonly String discoveryFileName = "UnknownState.xml";
+        private static readonly String unknownStateFileName = "UnknownState.xml";
         private XmlDataSource manager;
         private XmlDocument currentXmlDoc;
         protected readonly object _locker = new object();
@@ -28,7 +28,7 @@ namespace zenroTia.Manager.Data
         {
             try
             {
-                UnknownStateFilePath = Path.Combine(Environment.CurrentDirectory, discoveryFileName);
+                UnknownStateFilePath = Path.Combine(Environment.CurrentDirectory, unknownStateFileName);
                 previousXmlDoc.Load(UnknownStateFilePath);
             }
             catch (Exception ex)
@@ -66,9 +66,9 @@ namespace zenroTia.Manager.Data
 
                     previousXmlDoc = (XmlDocument)currentXmlDoc.CloneNode(true);
 
-                    using (StreamWriter stateStreamWriter = new StreamWriter(UnknownStateFilePath))
+                    using (StreamWriter unknownStateStreamWriter = new StreamWriter(UnknownStateFilePath))
                     {
-                        previousXmlDoc.Save(stateStreamWriter);
+                        previousXmlDoc.Save(unknownStateStreamWriter);
                     }
 
                     saved = true;

@@ -16,7 +16,7 @@ namespace zenroTia.Manager.Data
         private string managerBaseUrl;
         private string userName;
         private string password;
-        private string dallaRioVersion;
+        private string managerVersion;
         private DateTime primaryManagerLastCheck;
         private bool IsPrimaryMgrDown;
         private bool licenseError;
@@ -44,25 +44,25 @@ namespace zenroTia.Manager.Data
         }
 
         /// <summary>XmlDataSource constructor. Overloaded one to pass the manager version.</summary>
-        public XmlDataSource(string primaryManagerUrl, string userName, string password, string dallaRioVersion)
+        public XmlDataSource(string primaryManagerUrl, string userName, string password, string managerVersion)
         {
             this.managerBaseUrl = primaryManagerUrl;
             this.userName = userName;
             this.password = password;
-            this.dallaRioVersion = dallaRioVersion;
+            this.managerVersion = managerVersion;
         }
 
         /// <summary>Provides the secondary manager URLs used when the primary manager is down.</summary>
         private IRedundancyDataAccess redundancyData;
 
         /// <summary>XmlDataSource constructor. Overloaded one to add redundancy data.</summary>
-        public XmlDataSource(string primaryManagerUrl, string userName, string password, string dallaRioVersion,
+        public XmlDataSource(string primaryManagerUrl, string userName, string password, string managerVersion,
                                 IRedundancyDataAccess redundancyData)
         {
             this.managerBaseUrl = primaryManagerUrl;
             this.userName = userName;
             this.password = password;
-            this.dallaRioVersion = dallaRioVersion;
+            this.managerVersion = managerVersion;
             this.redundancyData = redundancyData;
         }
 
@@ -109,7 +109,7 @@ namespace zenroTia.Manager.Data
             licenseError = false;
             responseTimeout = connectionTimeout;
 
-            string actionToPerform = "action=Authenticate&version=" + dallaRioVersion + "&excludeVersion=" + excludeVersion;
+            string actionToPerform = "action=Authenticate&version=" + managerVersion + "&excludeVersion=" + excludeVersion;
             XmlDocument outputDoc = GetOutput(XMLConverterServlet, actionToPerform);
 
             if (outputDoc != null)

@@ -33,17 +33,17 @@ namespace zenroTia.Manager.Data
 
             foreach (XmlElement component in components)
             {
-                XmlElement xe = (XmlElement)component.SelectSingleNode("Settings/SystemName");
-                XmlElement xe1 = (XmlElement)component.SelectSingleNode("Settings/IP");
-                XmlElement xe2 = (XmlElement)component.SelectSingleNode("Settings/Port");
+                XmlElement systemNameElement = (XmlElement)component.SelectSingleNode("Settings/SystemName");
+                XmlElement ipElement = (XmlElement)component.SelectSingleNode("Settings/IP");
+                XmlElement portElement = (XmlElement)component.SelectSingleNode("Settings/Port");
 
                 Component componentObject = new Component();
 
                 componentObject.Name = component.GetAttribute("Name");
                 componentObject.Type = component.GetAttribute("Type");
-                componentObject.SystemName = xe.InnerText;
-                componentObject.IP = xe1.InnerText;
-                componentObject.Port = xe2.InnerText;
+                componentObject.SystemName = systemNameElement.InnerText;
+                componentObject.IP = ipElement.InnerText;
+                componentObject.Port = portElement.InnerText;
 
                 list.Add(componentObject);
             }
@@ -61,17 +61,17 @@ namespace zenroTia.Manager.Data
             {
                 if (!string.IsNullOrEmpty(componentType) && componentType.Equals(component.GetAttribute("Type")))
                 {
-                    XmlElement xe = (XmlElement)component.SelectSingleNode("Settings/SystemName");
-                    XmlElement xe1 = (XmlElement)component.SelectSingleNode("Settings/IP");
-                    XmlElement xe2 = (XmlElement)component.SelectSingleNode("Settings/Port");
+                    XmlElement systemNameElement = (XmlElement)component.SelectSingleNode("Settings/SystemName");
+                    XmlElement ipElement = (XmlElement)component.SelectSingleNode("Settings/IP");
+                    XmlElement portElement = (XmlElement)component.SelectSingleNode("Settings/Port");
 
                     Component componentObject = new Component();
 
                     componentObject.Name = component.GetAttribute("Name");
                     componentObject.Type = component.GetAttribute("Type");
-                    componentObject.SystemName = xe.InnerText;
-                    componentObject.IP = xe1.InnerText;
-                    componentObject.Port = xe2.InnerText;
+                    componentObject.SystemName = systemNameElement.InnerText;
+                    componentObject.IP = ipElement.InnerText;
+                    componentObject.Port = portElement.InnerText;
 
                     list.Add(componentObject);
                 }
@@ -84,17 +84,17 @@ namespace zenroTia.Manager.Data
 
         public List<string> GetAllComponentTypes()
         {
-            List<string> componentUnits = new List<string>();
+            List<string> componentTypes = new List<string>();
             foreach (XmlElement xe in currentXmlDoc.SelectNodes(@"//Components/Component"))
             {
-                string testType = xe.GetAttribute("Type");
+                string componentType = xe.GetAttribute("Type");
 
-                if (!(componentUnits.Contains(testType)))
+                if (!(componentTypes.Contains(componentType)))
                 {
-                    componentUnits.Add(testType);
+                    componentTypes.Add(componentType);
                 }
             }
-            return componentUnits;
+            return componentTypes;
         }
 
         public List<Component> GetAddedComponents()
@@ -122,17 +122,17 @@ namespace zenroTia.Manager.Data
 
                 if (!previousList.Contains("::" + currentComponent + "::"))
                 {
-                    XmlElement xe1 = (XmlElement)xe.SelectSingleNode("Settings/SystemName");
-                    XmlElement xe2 = (XmlElement)xe.SelectSingleNode("Settings/IP");
-                    XmlElement xe3 = (XmlElement)xe.SelectSingleNode("Settings/Port");
+                    XmlElement systemNameElement = (XmlElement)xe.SelectSingleNode("Settings/SystemName");
+                    XmlElement ipElement = (XmlElement)xe.SelectSingleNode("Settings/IP");
+                    XmlElement portElement = (XmlElement)xe.SelectSingleNode("Settings/Port");
 
                     Component component = new Component();
 
                     component.Name = name;
                     component.Type = type;
-                    component.SystemName = xe1.InnerText;
-                    component.IP = xe2.InnerText;
-                    component.Port = xe3.InnerText;
+                    component.SystemName = systemNameElement.InnerText;
+                    component.IP = ipElement.InnerText;
+                    component.Port = portElement.InnerText;
 
                     added.Add(component);
                 }
@@ -166,17 +166,17 @@ namespace zenroTia.Manager.Data
 
                 if (!currentList.Contains("::" + previousComponent + "::"))
                 {
-                    XmlElement xe1 = (XmlElement)xe.SelectSingleNode("Settings/SystemName");
-                    XmlElement xe2 = (XmlElement)xe.SelectSingleNode("Settings/IP");
-                    XmlElement xe3 = (XmlElement)xe.SelectSingleNode("Settings/Port");
+                    XmlElement systemNameElement = (XmlElement)xe.SelectSingleNode("Settings/SystemName");
+                    XmlElement ipElement = (XmlElement)xe.SelectSingleNode("Settings/IP");
+                    XmlElement portElement = (XmlElement)xe.SelectSingleNode("Settings/Port");
 
                     Component component = new Component();
 
                     component.Name = name;
                     component.Type = type;
-                    component.SystemName = xe1.InnerText;
-                    component.IP = xe2.InnerText;
-                    component.Port = xe3.InnerText;
+                    component.SystemName = systemNameElement.InnerText;
+                    component.IP = ipElement.InnerText;
+                    component.Port = portElement.InnerText;
 
                     removed.Add(component);
                 }
@@ -230,8 +230,8 @@ namespace zenroTia.Manager.Data
 
         public List<string> GetAddedTests(Component component)
         {
-            string temp1 = string.Empty;
-            string temp2 = string.Empty;
+            string previousNames = string.Empty;
+            string testName = string.Empty;
 
             string name = component.Name;
             string type = component.Type;
@@ -243,16 +243,16 @@ namespace zenroTia.Manager.Data
 
             foreach (XmlElement test in previousTests)
             {
-                temp1 = temp1 + "::" + test.GetAttribute("Name");
+                previousNames = previousNames + "::" + test.GetAttribute("Name");
             }
-            temp1 += "::";
+            previousNames += "::";
 
             foreach (XmlElement test in currentTests)
             {
-                temp2 = test.GetAttribute("Name");
-                if (!temp1.Contains("::" + temp2 + "::"))
+                testName = test.GetAttribute("Name");
+                if (!previousNames.Contains("::" + testName + "::"))
                 {
-                    list.Add(temp2);
+                    list.Add(testName);
                 }
             }
 
@@ -261,8 +261,8 @@ namespace zenroTia.Manager.Data
 
         public List<string> GetRemovedTests(Component component)
         {
-            string temp1 = string.Empty;
-            string temp2 = string.Empty;
+            string testName = string.Empty;
+            string currentNames = string.Empty;
 
             string name = component.Name;
             string type = component.Type;
@@ -274,16 +274,16 @@ namespace zenroTia.Manager.Data
 
             foreach (XmlElement test in currentTests)
             {
-                temp2 = temp2 + "::" + test.GetAttribute("Name");
+                currentNames = currentNames + "::" + test.GetAttribute("Name");
             }
-            temp2 += "::";
+            currentNames += "::";
 
             foreach (XmlElement test in previousTests)
             {
-                temp1 = test.GetAttribute("Name");
-                if (!temp2.Contains("::" + temp1 + "::"))
+                testName = test.GetAttribute("Name");
+                if (!currentNames.Contains("::" + testName + "::"))
                 {
-                    list.Add(temp1);
+                    list.Add(testName);
                 }
             }
 
@@ -292,8 +292,8 @@ namespace zenroTia.Manager.Data
 
         public List<string> GetAddedDescriptors(string testName, Component component)
         {
-            string temp1 = string.Empty;
-            string temp2 = string.Empty;
+            string previousNames = string.Empty;
+            string descriptorName = string.Empty;
 
             string name = component.Name;
             string type = component.Type;
@@ -304,16 +304,16 @@ namespace zenroTia.Manager.Data
             XmlNodeList currentDescriptors = currentXmlDoc.SelectNodes(@"//Components/Component[@Name='" + name + "' and @Type='" + type + "']/EnabledTests/Test[@Name='" + testName + "']/Descriptors/Descriptor");
             foreach (XmlElement descriptor in previousDescriptors)
             {
-                temp1 = temp1 + "::" + (descriptor.GetAttribute("Name")).Trim();
+                previousNames = previousNames + "::" + (descriptor.GetAttribute("Name")).Trim();
             }
-            temp1 += "::";
+            previousNames += "::";
 
             foreach (XmlElement descriptor in currentDescriptors)
             {
-                temp2 = (descriptor.GetAttribute("Name")).Trim();
-                if (!temp1.Contains("::" + temp2 + "::"))
+                descriptorName = (descriptor.GetAttribute("Name")).Trim();
+                if (!previousNames.Contains("::" + descriptorName + "::"))
                 {
-                    list.Add(temp2);
+                    list.Add(descriptorName);
                 }
             }
 
@@ -322,8 +322,8 @@ namespace zenroTia.Manager.Data
 
         public List<string> GetRemovedDescriptors(string TestName, Component component)
         {
-            string temp1 = string.Empty;
-            string temp2 = string.Empty;
+            string descriptorName = string.Empty;
+            string currentNames = string.Empty;
 
             string name = component.Name;
             string type = component.Type;
@@ -335,16 +335,16 @@ namespace zenroTia.Manager.Data
             XmlNodeList currentDescriptors = currentXmlDoc.SelectNodes(@"//Components/Component[@Name='" + name + "' and @Type='" + type + "']/EnabledTests/Test[@Name='" + TestName + "']/Descriptors/Descriptor");
             foreach (XmlElement descriptor in currentDescriptors)
             {
-                temp2 = temp2 + "::" + (descriptor.GetAttribute("Name")).Trim();
+                currentNames = currentNames + "::" + (descriptor.GetAttribute("Name")).Trim();
             }
-            temp2 += "::";
+            currentNames += "::";
 
             foreach (XmlElement descriptor in previousDescriptors)
             {
-                temp1 = (descriptor.GetAttribute("Name")).Trim();
-                if (!temp2.Contains("::" + temp1 + "::"))
+                descriptorName = (descriptor.GetAttribute("Name")).Trim();
+                if (!currentNames.Contains("::" + descriptorName + "::"))
                 {
-                    list.Add(temp1);
+                    list.Add(descriptorName);
                 }
             }
 
@@ -359,10 +359,10 @@ namespace zenroTia.Manager.Data
             string name = component.Name;
             string type = component.Type;
 
-            XmlElement xe1 = (XmlElement)previousXmlDoc.SelectSingleNode(@"//Components/Component[@Name='" + name + "' and @Type='" + type + "']/Settings");
-            XmlElement xe2 = (XmlElement)currentXmlDoc.SelectSingleNode(@"//Components/Component[@Name='" + name + "' and @Type='" + type + "']/Settings");
-            currentValue = xe2.InnerText;
-            previousValue = xe1.InnerText;
+            XmlElement previousSettings = (XmlElement)previousXmlDoc.SelectSingleNode(@"//Components/Component[@Name='" + name + "' and @Type='" + type + "']/Settings");
+            XmlElement currentSettings = (XmlElement)currentXmlDoc.SelectSingleNode(@"//Components/Component[@Name='" + name + "' and @Type='" + type + "']/Settings");
+            currentValue = currentSettings.InnerText;
+            previousValue = previousSettings.InnerText;
             if ((previousValue != null) && (currentValue != null))
             {
                 if (!(currentValue.Equals(previousValue)))
@@ -381,11 +381,11 @@ namespace zenroTia.Manager.Data
             string currentIp = component.IP;
             string previousIp = string.Empty;
 
-            XmlElement xe1 = (XmlElement)previousXmlDoc.SelectSingleNode(@"//Components/Component[@Name='" + name + "' and @Type='" + type + "']" + "/Settings/IP");
+            XmlElement previousIpElement = (XmlElement)previousXmlDoc.SelectSingleNode(@"//Components/Component[@Name='" + name + "' and @Type='" + type + "']" + "/Settings/IP");
 
-            if (xe1 != null)
+            if (previousIpElement != null)
             {
-                previousIp = xe1.InnerText;
+                previousIp = previousIpElement.InnerText;
                 if (!string.IsNullOrEmpty(previousIp) && !previousIp.Trim().Equals(currentIp))
                 {
                     return true;
@@ -398,17 +398,17 @@ namespace zenroTia.Manager.Data
         public List<string> GetComponentType(string componentName, string testName)
         {
             XmlNodeList tests = currentXmlDoc.SelectNodes(@"//Components/Component[@Name='" + componentName + "']/EnabledTests/Test[@Name='" + testName + "']");
-            List<string> returnArray = new List<string>();
+            List<string> componentTypes = new List<string>();
 
             foreach (XmlElement testXe in tests)
             {
-                XmlElement xe = (XmlElement)testXe.ParentNode.ParentNode;
-                string testType = xe.GetAttribute("Type").Trim();
+                XmlElement component = (XmlElement)testXe.ParentNode.ParentNode;
+                string componentType = component.GetAttribute("Type").Trim();
 
-                returnArray.Add(testType);
+                componentTypes.Add(componentType);
             }
 
-            return returnArray;
+            return componentTypes;
         }
 
         public void AddComponentIntoNextDiscovery(string componentName, string componentType)

@@ -918,8 +918,8 @@ namespace zenroTia.Manager.Data
                     string tempName = string.Empty;
                     if (hostSystemTest || measure.ComponentName.EndsWith(":NULL"))
                     {
-                        string[] nameTwo = measure.ComponentName.Split(':');
-                        tempName = measure.Name + nameTwo[0] + measure.TestName + measure.DescriptorName;
+                        string[] componentNameParts = measure.ComponentName.Split(':');
+                        tempName = measure.Name + componentNameParts[0] + measure.TestName + measure.DescriptorName;
                     }
                     else
                     {

@@ -92,17 +92,17 @@ namespace zenroTia.Manager.Data
                     testName = aggregateNode.InnerText;
             }
 
-            bool flag = false;
+            bool hostSystemTest = false;
             XmlElement element = (XmlElement)specsData.SelectSingleNode("//Sections/Section[@name='DEFAULT_TEST_MAPPING']/item[@key='Host_system']");
             foreach (string test in element.InnerText.Split(','))
             {
                 if (test.Trim().Equals(testName))
                 {
-                    flag = true;
+                    hostSystemTest = true;
                     break;
                 }
             }
-            return flag;
+            return hostSystemTest;
         }
 
         public string GetComponentDisplayName(string componentType)
@@ -793,20 +793,20 @@ namespace zenroTia.Manager.Data
             List<string> removedMeasureNames = new List<string>();
 
             // get the current measures
-            string oldMeasures = string.Empty;
-            XmlNodeList oldItemList = tablesData.SelectNodes("//Sections/Section[@name='MEASUREMENT_LAYER_TABLE']/item[starts-with(@key,'" + testName + ":')]");
-            foreach (XmlElement item in oldItemList)
+            string currentMeasures = string.Empty;
+            XmlNodeList currentItemList = tablesData.SelectNodes("//Sections/Section[@name='MEASUREMENT_LAYER_TABLE']/item[starts-with(@key,'" + testName + ":')]");
+            foreach (XmlElement item in currentItemList)
             {
                 string[] tokens = item.GetAttribute("key").Split(':');
-                oldMeasures = oldMeasures + "::" + tokens[1];
+                currentMeasures = currentMeasures + "::" + tokens[1];
             }
-            oldMeasures = oldMeasures + "::";
+            currentMeasures = currentMeasures + "::";
             // get the old measures. Check whether any measures has been removed
             XmlNodeList itemList = oldTablesData.SelectNodes("//Sections/Section[@name='MEASUREMENT_LAYER_TABLE']/item[starts-with(@key,'" + testName + ":')]");
             foreach (XmlElement item in itemList)
             {
                 string[] tokens = item.GetAttribute("key").Split(':');
-                if (!(oldMeasures.Contains("::" + tokens[1] + "::")))
+                if (!(currentMeasures.Contains("::" + tokens[1] + "::")))
                 {
                     removedMeasureNames.Add(tokens[1]);
                 }
@@ -819,18 +819,18 @@ namespace zenroTia.Manager.Data
             List<string> removedMeasureNames = new List<string>();
 
             // get the current measures
-            string oldDatbaseMeasures = string.Empty;
-            XmlNodeList oldItemList = tablesData.SelectNodes("//Sections/Section[@name='MEASUREMENT_LAYER_TABLE']/item[starts-with(@key,'" + testName + ":')]");
-            foreach (XmlElement item in oldItemList)
+            string currentMeasures = string.Empty;
+            XmlNodeList currentItemList = tablesData.SelectNodes("//Sections/Section[@name='MEASUREMENT_LAYER_TABLE']/item[starts-with(@key,'" + testName + ":')]");
+            foreach (XmlElement item in currentItemList)
             {
                 string[] tokens = item.GetAttribute("key").Split(':');
-                oldDatbaseMeasures = oldDatbaseMeasures + "::" + tokens[1];
+                currentMeasures = currentMeasures + "::" + tokens[1];
             }
-            oldDatbaseMeasures = oldDatbaseMeasures + "::";
+            currentMeasures = currentMeasures + "::";
             // get the database measures. Check whether any measures has been removed
             foreach (string tempMeasure in mpTestMeasures)
             {
-                if (!(oldDatbaseMeasures.Contains("::" + tempMeasure + "::")))
+                if (!(currentMeasures.Contains("::" + tempMeasure + "::")))
                 {
                     removedMeasureNames.Add(tempMeasure);
                 }
