@@ -29,8 +29,7 @@ namespace zenroTia.Manager.Data
 
         public virtual void Start()
         {
-            ThreadStart collectionThread = new ThreadStart(Collect);
-            CollectorThread = new Thread(collectionThread);
+            CollectorThread = new Thread(Collect);
             collectionStarted = true;
             CollectorThread.Start();
         }

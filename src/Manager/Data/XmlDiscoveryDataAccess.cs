@@ -187,7 +187,6 @@ namespace zenroTia.Manager.Data
 
         public List<string> GetTests(Component component)
         {
-            string temp = string.Empty;
             string name = component.Name;
             string type = component.Type;
 
@@ -197,8 +196,7 @@ namespace zenroTia.Manager.Data
 
             foreach (XmlElement test in tests)
             {
-                temp = test.GetAttribute("Name").Trim();
-                list.Add(temp);
+                list.Add(test.GetAttribute("Name").Trim());
             }
             return list;
         }    

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using eGInterfaces = zenroTia.Manager.Data;
 using System.Xml;
 
 namespace zenroTia.Manager.Data
@@ -21,9 +20,9 @@ namespace zenroTia.Manager.Data
         /// Parses the unknown measures out of the current state XML document
         /// and returns the measures as a list.
         /// </summary>
-        public List<eGInterfaces.Measure> GetUnknownMeasures()
+        public List<Measure> GetUnknownMeasures()
         {
-            List<eGInterfaces.Measure> unknownMeasures = new List<Measure>();
+            List<Measure> unknownMeasures = new List<Measure>();
             if (stateXMLDoc != null)
             {
                 XmlNodeList measureNodes = stateXMLDoc.SelectNodes("//StateData/UnknownMeasures/Measure");
@@ -76,9 +75,9 @@ namespace zenroTia.Manager.Data
             return unknownMeasures;
         }
 
-        public List<eGInterfaces.Measure> GetOldUnknownMeasures()
+        public List<Measure> GetOldUnknownMeasures()
         {
-            List<eGInterfaces.Measure> unknownMeasures = new List<Measure>();
+            List<Measure> unknownMeasures = new List<Measure>();
 
             XmlNodeList measureNodes = stateXMLDoc.SelectNodes("//StateData/UnknownMeasures/Measure");
             XmlNodeList prevmeasureNodes = previousstateXMLDoc.SelectNodes("//StateData/UnknownMeasures/Measure");
@@ -126,9 +125,9 @@ namespace zenroTia.Manager.Data
             return unknownMeasures;
         }
 
-        public List<eGInterfaces.Measure> GetNewUnknownMeasures()
+        public List<Measure> GetNewUnknownMeasures()
         {
-            List<eGInterfaces.Measure> unknownMeasures = new List<Measure>();
+            List<Measure> unknownMeasures = new List<Measure>();
 
             XmlNodeList measureNodes = stateXMLDoc.SelectNodes("//StateData/UnknownMeasures/Measure");
             XmlNodeList prevmeasureNodes = previousstateXMLDoc.SelectNodes("//StateData/UnknownMeasures/Measure");

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using zenroTia.Manager.Data;
 
 namespace zenroTia.Manager.Data
 {
@@ -472,7 +471,7 @@ namespace zenroTia.Manager.Data
             {
                 foreach (string measure in GetMeasures(testName))
                 {
-                    string newMeasureDescriptionName = measure.Replace("_", " "); ;
+                    string newMeasureDescriptionName = measure.Replace("_", " ");
                     XmlElement newNode = (XmlElement)tablesData.SelectSingleNode("//Sections/Section[@name=\"MEASUREMENT_ALERTS_TABLE\"]/item[@key=\"" + testName + ":" + measure + "\"]");
                     if (newNode != null)
                     {
@@ -703,7 +702,6 @@ namespace zenroTia.Manager.Data
         {
             List<string> testNames = new List<string>();
             string[] tokens;
-            string tempNames = string.Empty;
             XmlNodeList itemList = tablesData.SelectNodes("//Sections/Section[@name='MEASUREMENT_LAYER_TABLE']/item[contains(text(),'" + layerName + "')]");
             foreach (XmlElement item in itemList)
             {
@@ -716,7 +714,6 @@ namespace zenroTia.Manager.Data
                         {
                             testNames.Add(tokens[0].Trim());
                         }
-                        tempNames = tempNames + "::" + tokens[0];
                     }
                 }
             }
