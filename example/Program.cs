@@ -5,7 +5,7 @@ using zenroTia.Manager.Data;
 
 namespace Example
 {
-    /// <summary>Plays the library's caller: runs each job against the manager of App.config and prints what it returns.</summary>
+    /// <summary>Plays the library's caller: uses each provider against the manager of App.config and prints what it returns.</summary>
     public static class Program
     {
         public static int Main()

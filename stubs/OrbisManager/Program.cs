@@ -1,6 +1,6 @@
 // Stand-in for the Orbis monitoring manager, not the product: it serves the data of its data/
-// folder on 127.0.0.1 the way the client (XmlDataSource) asks for it, so that the library's
-// jobs run here. See the README.
+// folder on 127.0.0.1 the way the client (XmlDataSource) asks for it, so that the library
+// can be run and tested here. See the README.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -74,14 +74,14 @@ namespace zenroTia.Manager.Data.Tests
     {
     }
 
-    /// <summary>One test per job of shared/JOBS.md, through DataProviderManager and the stand-in.</summary>
+    /// <summary>One test per use of the library, through DataProviderManager and the stand-in, as its callers join it.</summary>
     [Collection("Orbis manager")]
-    public class JobsTests
+    public class EndToEndTests
     {
         private readonly OrbisFixture orbis;
         private readonly string id;
 
-        public JobsTests(OrbisFixture orbis)
+        public EndToEndTests(OrbisFixture orbis)
         {
             this.orbis = orbis;
             id = orbis.Settings.eGManagerID;
